@@ -2,8 +2,9 @@ using System;
 using Connectivity.Request.Runtime.Util;
 using Connectivity.Request.Runtime.Services;
 using Connectivity.Request.Runtime.Serialization;
-using Connectivity.Request.Runtime.Logging;
+using Connect.Logging;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace Connectivity.Request.Runtime
 {
@@ -239,14 +240,11 @@ namespace Connectivity.Request.Runtime
         }
         internal void ExecuteAsync(IRequest req, RequestInstance reqInst, RequestCompleteDelegate requestCompleteDelegate)
         {
-            // The delegate runs BeginExecute on a thread pool thread; it is also passed as async
-            // state so EndExecute can call EndInvoke on it.
-            RequestExecutionDelegate requestDelegate = new RequestExecutionDelegate(BeginExecute);
+            // A task runs BeginExecute on a thread pool thread; EndExecute receives that task
+            // when it ends.
+            ExecutionContext context = new ExecutionContext(req, reqInst, requestCompleteDelegate, null);
 
-            requestDelegate.BeginInvoke(
-                new ExecutionContext(req, reqInst, requestCompleteDelegate, null),
-                new AsyncCallback(EndExecute),
-                requestDelegate);
+            Task.Run(() => BeginExecute(context)).ContinueWith(EndExecute);
         }
 
         /// <summary>
@@ -324,7 +322,7 @@ namespace Connectivity.Request.Runtime
             catch (Exception ex)
             {
                 m_reqExecNotification.ExceptionOccurred(ex, blnPreExecution);
-                // The rethrow surfaces in EndInvoke, where EndExecute catches it.
+                // The rethrow fails the task, and EndExecute catches it from the task's result.
                 throw; //Need to propagate the exception for proper async processing.
             }
 
@@ -336,7 +334,7 @@ namespace Connectivity.Request.Runtime
         /// Completion callback: fires the end event, reports the exception and always calls the
         /// completion delegate when a context exists.
         /// </summary>
-        private void EndExecute(IAsyncResult result)
+        private void EndExecute(Task<ExecutionContext> result)
         {
             bool executionExceptionOccurred = false;
             ExecutionContext context = null;
@@ -345,10 +343,9 @@ namespace Connectivity.Request.Runtime
 
             try
             {
-                RequestExecutionDelegate requestDelegate = (RequestExecutionDelegate)result.AsyncState;
-                // EndInvoke rethrows any exception that escaped BeginExecute; the catch below
-                // turns it into the reported exception.
-                context = requestDelegate.EndInvoke(result);
+                // GetResult rethrows any exception that escaped BeginExecute as it was, not
+                // wrapped; the catch below turns it into the reported exception.
+                context = result.GetAwaiter().GetResult();
 
                 if (context.Exception != null)
                 {
@@ -398,7 +395,7 @@ namespace Connectivity.Request.Runtime
 
                 if (context != null)
                 {
-                    // Reached even on failure; when EndInvoke throws, context stays null and no
+                    // Reached even on failure; when the task failed, context stays null and no
                     // delegate is called.
                     context.Completed.Invoke(context.Request, ex);
                 }

@@ -1,4 +1,4 @@
-using Connectivity.Request.Runtime.Logging;
+using Connect.Logging;
 
 namespace Connectivity.Request.Runtime.Services
 {
