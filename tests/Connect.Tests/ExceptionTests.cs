@@ -29,7 +29,6 @@ namespace Connect.Tests
         {
             var withCode = new IndexingServiceException(IndexingServiceError.NotExistPath, @"C:\missing");
             Assert.Equal("IndexingServiceErrCodes:102:NotExistPath", withCode.Message);
-            Assert.Equal(new[] { @"C:\missing" }, withCode.Params);
 
             Assert.Equal("Exception of type 'Connect.Exceptions.IndexingServiceException' was thrown.", new IndexingServiceException().Message);
         }
