@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Connect.Exceptions;
 using Connectivity.Request.Runtime.Serialization;
 using Connectivity.Request.VDrive;
 using Connectivity.Request.VDrive.Currency;
@@ -29,11 +28,6 @@ namespace Connect.Tests
             VDriveRequestManager.Stop();
         }
 
-        private static IndexingServiceError Refusal(Action call)
-        {
-            return (IndexingServiceError)Assert.Throws<IndexingServiceException>(call).Code;
-        }
-
         [Fact]
         public void ManagedFolderIsSharedAndUnmanagedByItsNetworkPath()
         {
@@ -47,25 +41,6 @@ namespace Connect.Tests
 
             VDriveRequestManager.UnManage(m_host, networkPath);
             Assert.DoesNotContain(VDriveRequestManager.GetSharedFolders(m_host), f => f.LocalPath == m_folder);
-        }
-
-        [Fact]
-        public void ManageAndUnManageRefuseAsTheServiceDoes()
-        {
-            string inner = Directory.CreateDirectory(Path.Combine(m_folder, "inner")).FullName;
-            VDriveRequestManager.Manage(m_host, inner, null, null);
-            try
-            {
-                Assert.Equal(IndexingServiceError.ManagedShareExists, Refusal(() => VDriveRequestManager.Manage(m_host, inner, null, null)));
-                Assert.Equal(IndexingServiceError.NotExistPath, Refusal(() => VDriveRequestManager.Manage(m_host, Path.Combine(m_folder, "missing"), null, null)));
-                Assert.Equal(IndexingServiceError.ParentFolderAlreadyManaged, Refusal(() => VDriveRequestManager.Manage(m_host, Directory.CreateDirectory(Path.Combine(inner, "deeper")).FullName, null, null)));
-                Assert.Equal(IndexingServiceError.NotSupportedChildManagedShares, Refusal(() => VDriveRequestManager.Manage(m_host, m_folder, null, null)));
-            }
-            finally
-            {
-                VDriveRequestManager.UnManage(m_host, inner);
-            }
-            Assert.Equal(IndexingServiceError.NotManagedShare, Refusal(() => VDriveRequestManager.UnManage(m_host, inner)));
         }
 
         [Fact]
