@@ -90,7 +90,8 @@ namespace Connect.Service.ContentService.Admin
          {
             // This succeeds only when another process already holds the named mutex. That instance
             // then exits with code 0 after the message. Any exception, including not found, leads
-            // to creating a mutex owned by this instance, and the field keeps it referenced.
+            // to creating the mutex, and the field keeps it referenced; an instance that started at
+            // the same moment and created it first makes this one exit the same way.
             mutex = System.Threading.Mutex.OpenExisting(mutexName);
             System.Windows.MessageBox.Show(Resource.Admin_AlreadyRunning);
 
@@ -98,7 +99,13 @@ namespace Connect.Service.ContentService.Admin
          }
          catch
          {
-            mutex = new System.Threading.Mutex(true, mutexName);
+            bool createdNew;
+            mutex = new System.Threading.Mutex(true, mutexName, out createdNew);
+            if (!createdNew)
+            {
+               System.Windows.MessageBox.Show(Resource.Admin_AlreadyRunning);
+               System.Environment.Exit(0);
+            }
          }
         
       }

@@ -357,7 +357,10 @@ namespace Connectivity.Request.Runtime
                         context.RequestContext.RequestArgs.ScriptEventArgs,
                         context.RequestContext.RequestArgs, context.RequestContext);
 
-                    executionExceptionOccurred = context.RequestContext.RequestInstance.ExecutionException != null;
+                    // Only a failure of ExecuteRequest itself is wrapped as ExecuteRequest; a
+                    // pre-execution failure is stored on the instance as it was thrown.
+                    executionExceptionOccurred = context.RequestContext.RequestInstance.ExecutionException is RequestRuntimeException execEx
+                        && execEx.ExceptionType == RequestRuntimeExceptionEnum.ExecuteRequest;
                     Exception topMostException = context.RequestContext.RequestInstance.TopMostException();
                     if (topMostException != null)
                     {

@@ -159,6 +159,8 @@ namespace Connectivity.Request.Runtime
             // would land after them.
             m_IOJobs.Shutdown();
             WriteManifest();
+            // Without a recorded request the opening tag was never written.
+            if (m_numRequests == 0) { WriteToRecordingStream(REQUESTS_START_ELEMENT + Environment.NewLine); }
             WriteToRecordingStream(REQUESTS_END_ELEMENT);
             m_recordingStream.Close();
 
@@ -278,9 +280,10 @@ namespace Connectivity.Request.Runtime
 
             // The lock state is captured per request, so a lock taken or released mid-execution
             // does not change whether this request is recorded.
-            rc.SetProperty(IS_RECORD_LOCKED, IsRequestRecordingLocked());
+            Boolean blnIsRecordLocked = IsRequestRecordingLocked();
+            rc.SetProperty(IS_RECORD_LOCKED, blnIsRecordLocked);
 
-            if ( ! IsRequestRecordingLocked() )
+            if ( ! blnIsRecordLocked )
             {
                 //Validate that all input data can be read to record the request.
                 try

@@ -182,6 +182,13 @@ namespace Connect.Tests
             RequestRecorder rebaseline = runtime.CreateRequestRecorder(rebaselinePath, true);
             EchoRequest notRun = new EchoRequest { Text = "rebased" };
             rebaseline.RequestExecutor.Execute(notRun);
+
+            string emptyPath = NewPackagePath();
+            RequestRecorder empty = runtime.CreateRequestRecorder(emptyPath, false);
+            using (empty.CreateRecorderLock())
+            {
+                empty.RequestExecutor.Execute(new EchoRequest { Text = "hidden" });
+            }
             runtime.Stop();
 
             Assert.Equal(1, unrecorded.Executions);
@@ -191,6 +198,10 @@ namespace Connect.Tests
 
             Assert.Equal(0, notRun.Executions);
             Assert.Contains("<Text>rebased</Text>", ReadPart(rebaselinePath, p => p.RecordingStream));
+
+            XmlDocument nothingRecorded = new XmlDocument();
+            nothingRecorded.LoadXml(ReadPart(emptyPath, p => p.RecordingStream));
+            Assert.Empty(nothingRecorded.DocumentElement.ChildNodes);
         }
 
         [Fact]

@@ -149,7 +149,10 @@ namespace Connectivity.Request.Runtime.Serialization
             DeleteStream( m_replaySummaryPath);
 
             // Copies from the source's current position; the caller must position it first.
-            CopyStream(replaceStream, ReplaySummaryStream);
+            using (Stream target = ReplaySummaryStream)
+            {
+                CopyStream(replaceStream, target);
+            }
         }
 
         private static void CopyStream(Stream source, Stream target)

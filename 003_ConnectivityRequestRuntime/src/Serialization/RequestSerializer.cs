@@ -288,7 +288,7 @@ namespace Connectivity.Request.Runtime.Serialization
             if (reader.AttributeCount > 0)
             {
                 throw new RequestRuntimeException("Invalid Recorded Request - Output data contains an exception, validation cannot occur.",
-                                                   null, request.GetType(), reqHeader.Id, Guid.NewGuid(),
+                                                   null, request.GetType(), reqHeader.Id, instance.InstanceId,
                                                     RequestRuntimeExceptionEnum.ReadRequestOutputXML);
             }
 
