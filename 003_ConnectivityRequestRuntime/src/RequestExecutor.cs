@@ -359,8 +359,8 @@ namespace Connectivity.Request.Runtime
 
                     // Only a failure of ExecuteRequest itself is wrapped as ExecuteRequest; a
                     // pre-execution failure is stored on the instance as it was thrown.
-                    executionExceptionOccurred = context.RequestContext.RequestInstance.ExecutionException is RequestRuntimeException execEx
-                        && execEx.ExceptionType == RequestRuntimeExceptionEnum.ExecuteRequest;
+                    RequestRuntimeException execEx = context.RequestContext.RequestInstance.ExecutionException as RequestRuntimeException;
+                    executionExceptionOccurred = execEx != null && execEx.ExceptionType == RequestRuntimeExceptionEnum.ExecuteRequest;
                     Exception topMostException = context.RequestContext.RequestInstance.TopMostException();
                     if (topMostException != null)
                     {
