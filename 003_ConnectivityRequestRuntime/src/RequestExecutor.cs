@@ -120,7 +120,7 @@ namespace Connectivity.Request.Runtime
         {
             // True only while ExecuteRequest is running, so the catch can tell a request failure
             // from a pre-execution failure.
-            bool blnPreExecution = false;
+            bool blnExecuting = false;
 
             try
             {
@@ -162,19 +162,19 @@ namespace Connectivity.Request.Runtime
                 {
                     if (m_reqExecNotification.PreRequestExecution(requestContext, req))
                     {
-                        blnPreExecution = true;
+                        blnExecuting = true;
                         requestContext.RequestInstance.StartExecution();
                         req.ExecuteRequest(requestContext);
                         // Reset after success so a later failure is not reported as an execution
                         // failure.
-                        blnPreExecution = false;
+                        blnExecuting = false;
                     }
                 }
                 catch (Exception ex)
                 {
                     //if exception caught before ExecuteRequest is called
                     //then there is no exception to throw in the RequestInstance.
-                    if (blnPreExecution)
+                    if (blnExecuting)
                     {
                         // The failure is stored on the instance, not only thrown, so result
                         // listeners and the recorder can see it.
@@ -184,7 +184,7 @@ namespace Connectivity.Request.Runtime
                     }
                     else
                     {
-                        blnPreExecution = false;
+                        blnExecuting = false;
                     }
 
                     // A notification that returns false here lets the request finish normally,
@@ -217,7 +217,7 @@ namespace Connectivity.Request.Runtime
             {
                 // Every failure, including one from the end listeners, reaches the notification
                 // before it propagates.
-                m_reqExecNotification.ExceptionOccurred(ex, blnPreExecution);
+                m_reqExecNotification.ExceptionOccurred(ex, blnExecuting);
                 throw;
             }            
         }
@@ -253,7 +253,7 @@ namespace Connectivity.Request.Runtime
         /// </summary>
         private ExecutionContext BeginExecute(ExecutionContext context)
         {
-            bool blnPreExecution = false;
+            bool blnExecuting = false;
             RequestEventArgs eventArgs = null;
 
             try
@@ -287,17 +287,17 @@ namespace Connectivity.Request.Runtime
                     
                     if (m_reqExecNotification.PreRequestExecution(requestContext, context.Request))
                     {
-                        blnPreExecution = true;
+                        blnExecuting = true;
                         requestContext.RequestInstance.StartExecution();
                         context.Request.ExecuteRequest(requestContext);
-                        blnPreExecution = false;
+                        blnExecuting = false;
                     }
                 }
                 catch (Exception ex)
                 {
                     //if exception caught before ExecuteRequest is called
                     //then there is no exception to throw in the RequestInstance.
-                    if (blnPreExecution)
+                    if (blnExecuting)
                     {
                         requestContext.RequestInstance.ExecutionException = 
                             new RequestRuntimeException("Request Execution", ex, 
@@ -305,7 +305,7 @@ namespace Connectivity.Request.Runtime
                     }
                     else
                     {
-                        blnPreExecution = false;
+                        blnExecuting = false;
                         // Unlike the synchronous path, a pre-execution exception is stored on the
                         // instance rather than thrown.
                         requestContext.RequestInstance.ExecutionException = ex;
@@ -321,7 +321,7 @@ namespace Connectivity.Request.Runtime
             }
             catch (Exception ex)
             {
-                m_reqExecNotification.ExceptionOccurred(ex, blnPreExecution);
+                m_reqExecNotification.ExceptionOccurred(ex, blnExecuting);
                 // The rethrow fails the task, and EndExecute catches it from the task's result.
                 throw; //Need to propagate the exception for proper async processing.
             }
