@@ -130,7 +130,7 @@ namespace Connectivity.Request.Runtime.Serialization
             // Defaults of zero time and empty strings keep these non-null when the recording has
             // no exception attributes.
             RecordedExecutionTime = new TimeSpan();
-            RecordedExecutionExceptionMessage = RecordedExceptionExceptionTypeStr = String.Empty ;
+            RecordedExecutionExceptionMessage = RecordedExecutionExceptionTypeStr = String.Empty ;
             ValidationWarningMessage = String.Empty;
         }
 
@@ -138,7 +138,7 @@ namespace Connectivity.Request.Runtime.Serialization
 
         public String RecordedExecutionExceptionMessage { get; set; }
 
-        public String RecordedExceptionExceptionTypeStr { get; set; }
+        public String RecordedExecutionExceptionTypeStr { get; set; }
 
         public String ValidationWarningMessage { get; set; }
     }

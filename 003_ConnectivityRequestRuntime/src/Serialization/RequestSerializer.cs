@@ -275,7 +275,7 @@ namespace Connectivity.Request.Runtime.Serialization
             if (reader.AttributeCount > 0)
             {
                 instance.RecordedExecutionExceptionMessage = reader.GetAttribute(REQUEST_EXCEPTION_MSG_ATTRIBUTE);
-                instance.RecordedExceptionExceptionTypeStr = reader.GetAttribute(REQUEST_EXCEPTION_TYPE_ATTRIBUTE);
+                instance.RecordedExecutionExceptionTypeStr = reader.GetAttribute(REQUEST_EXCEPTION_TYPE_ATTRIBUTE);
             }
             reader.ReadStartElement(REQUEST_ELEMENT_EXECUTION);
             // InstanceId is replaced with the recorded one, so the Guid made in the constructor is
