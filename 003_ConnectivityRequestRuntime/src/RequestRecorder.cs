@@ -271,7 +271,7 @@ namespace Connectivity.Request.Runtime
         internal override bool PreRequestExecution(RequestContext rc, IRequest req)
         {
             // In rebaseline mode requests are recorded but never executed.
-            bool bPreExec = m_isForRebaseline ? false : true;
+            bool bPreExec = !m_isForRebaseline;
 
             if (!this.RecordingEnabled) 
             { 
@@ -292,7 +292,7 @@ namespace Connectivity.Request.Runtime
                     // Input data is serialized before execution, so a request that cannot be
                     // recorded fails before it runs.
                     string writeInputData = serializer.GetWriteInputData(rc, req);
-                    rc.SetProperty("WriteInputData", writeInputData);
+                    rc.SetProperty(RequestSerializer.WRITE_INPUT_DATA, writeInputData);
                 }
                 catch (Exception ex)
                 {

@@ -227,8 +227,7 @@ namespace Connectivity.Request.Runtime.Serialization
         private RequestPackage(string packagePath, FileMode fMode)
 		{
 			// Create overwrites any file at the path; Open requires it to exist already.
-			Package package = Package.Open(packagePath, fMode);
-			m_package = package;
+			m_package = Package.Open(packagePath, fMode);
 			m_packagePath = packagePath;
 			m_isOpen = true;
 		}
