@@ -190,8 +190,7 @@ namespace Connect.Service.ContentService.Admin
 
       private void Window_KeyDown(object sender, KeyEventArgs e)
       {
-         var key = e.Key;
-         switch (key)
+         switch (e.Key)
          {
             case Key.F1:
                HelpDisplayUtil.ShowTopLevelHelp();

@@ -37,15 +37,15 @@ namespace Connect.Service.ContentService.Admin.Commands
             string selectedFolder = string.Empty;
 
             // Public access puts the browser into its public mode.
-            var folderBrowser = new FolderBrowser( vdriveConfig.Access == ExcutionAccess.Public ? true : false, helpDisplay, helpTopic );
+            var folderBrowser = new FolderBrowser( vdriveConfig.Access == ExcutionAccess.Public, helpDisplay, helpTopic );
             folderBrowser.Owner = m_parent;
             folderBrowser.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-            var chmPath = string.Empty;
+            var imageStoreLocation = string.Empty;
             // The active image store location is added to the deny list so it cannot be picked.
-            if (ViewModel.Instance.GetActiveVDriveImageStoreLocation(ref chmPath))
+            if (ViewModel.Instance.GetActiveVDriveImageStoreLocation(ref imageStoreLocation))
             {
-                folderBrowser.AddPathToDeny(chmPath);
+                folderBrowser.AddPathToDeny(imageStoreLocation);
             }
 
             var result = folderBrowser.ShowDialog();  
@@ -71,7 +71,6 @@ namespace Connect.Service.ContentService.Admin.Commands
       public event System.EventHandler CanExecuteChanged;
 
       private VDrive m_vdrive;
-      private bool m_IsPublic;
       private Window m_parent;
    }
 }

@@ -32,13 +32,13 @@ namespace Connect.Service.ContentService.Admin.Commands
             {
                using (var cursor = new OverrideCursor(Cursors.Wait))
                {
-                    var mgdDrive = ViewModel.Instance.FindSharedFolder(m_folder, m_folder.VDrive);
+                    var sharedFolder = ViewModel.Instance.FindSharedFolder(m_folder, m_folder.VDrive);
                     // Public VDrives identify the folder by its network path, others by its local
                     // path.
                     if(ViewModel.Instance.GetVDriveConfiguration(m_folder.VDrive,false).Access == ExcutionAccess.Public)
-                        ViewModel.Instance.UnManage(mgdDrive.NetworkPath, m_folder.VDrive);
+                        ViewModel.Instance.UnManage(sharedFolder.NetworkPath, m_folder.VDrive);
                     else
-                        ViewModel.Instance.UnManage(mgdDrive.LocalPath, m_folder.VDrive);
+                        ViewModel.Instance.UnManage(sharedFolder.LocalPath, m_folder.VDrive);
                }
             }
          }
