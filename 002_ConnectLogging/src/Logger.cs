@@ -30,14 +30,14 @@ namespace Connect.Logging
             get
             {
                 //get a reference to the repository
-                var h = m_log.Logger.Repository as Hierarchy;
+                var hierarchy = m_log.Logger.Repository as Hierarchy;
 
                 //get the reference to the RollingFileAppender with name="RollingFileAppender"
-                var FileAppender = (RollingFileAppender) h.Root.GetAppender("RollingFileAppender");
+                var rollingFileAppender = (RollingFileAppender) hierarchy.Root.GetAppender("RollingFileAppender");
 
                 // Returns the path from the appender's File property, so it reflects the current
                 // configuration rather than a value stored here.
-                return FileAppender.File;
+                return rollingFileAppender.File;
             }
         }
 
